@@ -16,6 +16,8 @@ namespace Example
             string error;
             int login = server.ProgramLogin(new object[] { args[2], args[3] }, out dataOut, out error);
             Console.WriteLine("ProgramLogin: " + login + " " + error);
+            if (login != 0)
+                return;
 
             server.EjecutarSQL(new object[] { "DROP TABLE IF EXISTS Ejemplo" }, out dataOut, out error);
             server.EjecutarSQL(new object[] { "CREATE TABLE Ejemplo (Codigo INTEGER, Nombre TEXT)" }, out dataOut, out error);
