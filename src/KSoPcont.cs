@@ -70,8 +70,10 @@ namespace KSoPcontBD
         }
 
         /// <summary>
-        /// On a communication error or timeout, it reconnects and retries once. A second failure is
-        /// not caught and leaves the method as a raw exception.
+        /// On a communication error or timeout, it reconnects. The delta is sent again only when the
+        /// channel was already faulted, so it never reached the server; otherwise it may have been
+        /// applied and the failure is reported. A second failure is not caught and leaves the
+        /// method as a raw exception.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -93,9 +95,11 @@ namespace KSoPcontBD
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
+                if (!(e is CommunicationObjectFaultedException))
+                    throw new COMException(e.GetType().FullName + Message);
                 object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret == null)
                 {
@@ -106,18 +110,10 @@ namespace KSoPcontBD
                     return ret;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ret == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return ret;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -544,9 +540,9 @@ namespace KSoPcontBD
         }
 
         /// <summary>
-        /// On a communication error or timeout, it logs in again and repeats the query once. A
-        /// retried statement that changes data may run twice if the first attempt reached the
-        /// server.
+        /// On a communication error or timeout, it logs in again. The statement is repeated once
+        /// only when the channel was already faulted, so it never reached the server; otherwise it
+        /// may have run there and the failure is reported instead.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -562,21 +558,20 @@ namespace KSoPcontBD
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
+                if (!(e is CommunicationObjectFaultedException))
+                    throw new COMException(e.GetType().FullName + "  " + Message);
                 object[] dataOut;
                 Int32 resp = com.EjecutarSQL(((object[])(pDataIN)), out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return resp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] dataOut;
-                Int32 resp = com.EjecutarSQL(((object[])(pDataIN)), out dataOut, out pStError);
-                pDataOUT = dataOut;
-                return resp;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

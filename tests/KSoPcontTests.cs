@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -57,6 +58,24 @@ namespace KSoPcontBD.Tests
             host = AppServer.Program.Host(port);
         }
 
+        /// <summary>
+        /// Drops the connection of the next call that the server prints starting with Call; the
+        /// server still runs that call, but its reply is lost.
+        /// </summary>
+        class LostReply : StringWriter
+        {
+            public string Call;
+
+            public override void WriteLine(string value)
+            {
+                if (Call != null && value.StartsWith(Call))
+                {
+                    Call = null;
+                    OperationContext.Current.Channel.Abort();
+                }
+            }
+        }
+
         [Fact]
         public void ProgramLogin_returns_the_server_answer_and_Dispose_closes_the_channel()
         {
@@ -78,17 +97,28 @@ namespace KSoPcontBD.Tests
             Sql("INSERT INTO Reconexion VALUES (1, 'Uno')");
 
             Restart();
-            Assert.Equal(new object[] { "1\tUno" }, Sql("SELECT * FROM Reconexion"));
-
-            Restart();
             int recsOut;
             object pars = DBNull.Value;
             Assert.Equal("1\tUno", server.AS_GetRecords("Reconexion", 0, out recsOut, 0, "", ref pars, ref ownerData));
 
-            Restart();
-            int errorCount;
-            Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("Reconexion", "2\tDos", -1, out errorCount, ref ownerData));
-            Assert.Equal(new object[] { "1\tUno", "2\tDos" }, Sql("SELECT * FROM Reconexion"));
+            // A change is not sent again, as it may have reached the server: the caller is told, and
+            // the next call runs in the new session.
+            LostReply lostReply = new LostReply();
+            TextWriter output = Console.Out;
+            Console.SetOut(lostReply);
+            try
+            {
+                lostReply.Call = "EjecutarSQL";
+                Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "INSERT INTO Reconexion VALUES (2, 'Dos')" }, out dataOut, out error)).Message);
+                lostReply.Call = "AS_ApplyUpdates";
+                int errorCount;
+                Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Reconexion", "3\tTres", -1, out errorCount, ref ownerData));
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            Assert.Equal(new object[] { "1\tUno", "2\tDos", "3\tTres" }, Sql("SELECT * FROM Reconexion"));
         }
 
         [Fact]
