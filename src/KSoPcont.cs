@@ -347,18 +347,17 @@ namespace KSoPcontBD
             }
             catch (CommunicationException e)
             {
-                // A transport failure returns 0 with the error text and does not throw.
-                // InicializaServer therefore treats this case as a success, because it checks only
-                // for 1.
+                // A transport failure returns 1 with the error text and does not throw, so
+                // InicializaServer reports it as a failed login.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
