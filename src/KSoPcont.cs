@@ -60,12 +60,14 @@ namespace KSoPcontBD
 
         /// <summary>
         /// Keeps the two values so InicializaServer can rebuild the same channel. Calling this
-        /// again replaces com without closing the previous channel.
+        /// again aborts the previous channel before replacing com.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = (IKSoPcontWCF)new ServiceWrapper<IKSoPcontWCF>(valueA, valueB).Channel;
         }
 
