@@ -11,7 +11,7 @@ namespace KSoPcontBD
     [ComVisible(true)]
     public interface IKSoPcont
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();void ActualizarSalidas(string pStCodProg);

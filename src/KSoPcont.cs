@@ -39,8 +39,8 @@ namespace KSoPcontBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Opens a new channel with the saved endpoint values and logs in again. The service
@@ -49,7 +49,7 @@ namespace KSoPcontBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // If ProgramLogin was never called, g_data_in is null and the service receives a null
             // login array.
             if (ProgramLogin((object)(g_data_in), out g_data_out, out g_Txterror) == 1)
@@ -59,16 +59,16 @@ namespace KSoPcontBD
         }
 
         /// <summary>
-        /// Keeps the two values so InicializaServer can rebuild the same channel. Calling this
+        /// Keeps the host and port so InicializaServer can rebuild the same channel. Calling this
         /// again aborts the previous channel before replacing com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = (IKSoPcontWCF)new ServiceWrapper<IKSoPcontWCF>(valueA, valueB).Channel;
+            com = (IKSoPcontWCF)new ServiceWrapper<IKSoPcontWCF>(host, port).Channel;
         }
 
         /// <summary>
