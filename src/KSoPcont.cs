@@ -28,7 +28,6 @@ namespace KSoPcontBD
         /// </summary>
         IKSoPcontWCF com;
         public KSoPcont()
-            : base()
         {
         }
 
@@ -52,7 +51,7 @@ namespace KSoPcontBD
             Set_Appserver(g_host, g_port);
             // If ProgramLogin was never called, g_data_in is null and the service receives a null
             // login array.
-            if (ProgramLogin((object)(g_data_in), out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -68,7 +67,7 @@ namespace KSoPcontBD
             g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = (IKSoPcontWCF)new ServiceWrapper<IKSoPcontWCF>(host, port).Channel;
+            com = new ServiceWrapper<IKSoPcontWCF>(host, port).Channel;
         }
 
         /// <summary>
@@ -81,12 +80,12 @@ namespace KSoPcontBD
         {
             try
             {
-                object ret =  com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller gets a Null variant and
                 // not Empty.
                 if (ret == null)
                 {
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 }
                 else
                 {
@@ -105,7 +104,7 @@ namespace KSoPcontBD
                 object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret == null)
                 {
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 }
                 else
                 {
@@ -141,7 +140,7 @@ namespace KSoPcontBD
                 Params = "";
             }
             object[] pars;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pars = (object[])(Params);
             }
@@ -156,7 +155,7 @@ namespace KSoPcontBD
                 // The caller's Params is always reset to an empty string. Values the service
                 // returns in pars never reach the caller.
                 Params = "";
-                return (object)ret;
+                return ret;
             }
             catch (FaultException e)
             {
@@ -167,14 +166,14 @@ namespace KSoPcontBD
                 InicializaServer();
                 object ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pars, ref OwnerData);
                 Params = "";
-                return (object)ret;
+                return ret;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 object ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pars, ref OwnerData);
                 Params = "";
-                return (object)ret;
+                return ret;
             }
             catch (Exception e)
             {
@@ -203,7 +202,7 @@ namespace KSoPcontBD
             }
             try
             {
-                return (object)(com.AS_DataRequest(ProviderName, pars));
+                return com.AS_DataRequest(ProviderName, pars);
             }
             catch (FaultException e)
             {
@@ -214,7 +213,7 @@ namespace KSoPcontBD
                 // Only a communication error is retried after logging in again. A timeout here is
                 // reported to the caller with the inactivity message.
                 InicializaServer();
-                return (object)(com.AS_DataRequest(ProviderName, pars));
+                return com.AS_DataRequest(ProviderName, pars);
             }
             catch (TimeoutException e)
             {
@@ -230,7 +229,7 @@ namespace KSoPcontBD
         {
             try
             {
-                return (object)(com.AS_GetProviderNames());
+                return com.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -239,7 +238,7 @@ namespace KSoPcontBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return (object)(com.AS_GetProviderNames());
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -255,7 +254,7 @@ namespace KSoPcontBD
         {
             try
             {
-                return (object)(com.AS_GetParams(ProviderName, ref OwnerData));
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -264,7 +263,7 @@ namespace KSoPcontBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return (object)(com.AS_GetParams(ProviderName, ref OwnerData));
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -280,16 +279,16 @@ namespace KSoPcontBD
         {
             try
             {
-                return (object)(com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData));
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.Message);
+                throw new COMException(e.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
-                return (object)(com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData));
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -375,7 +374,7 @@ namespace KSoPcontBD
         {
             object[] pars;
 
-            if (pDataIN is System.DBNull)
+            if (pDataIN is DBNull)
             {
                 pars = new object[1];
                 pars[0] = "";
@@ -388,7 +387,7 @@ namespace KSoPcontBD
             try
             {
                 object[] dataOut;
-                int resp = com.Generic(((object[])(pars)), out dataOut);
+                int resp = com.Generic(pars, out dataOut);
                 pDataOUT = dataOut;
                 return resp;
             }
@@ -495,8 +494,7 @@ namespace KSoPcontBD
         {
             try
             {
-                Int32 resp = com.GenerarRMT(((object[])(pDataIN)));
-                return resp;
+                return com.GenerarRMT(((object[])(pDataIN)));
             }
             catch (FaultException e)
             {
