@@ -14,7 +14,8 @@ namespace KSoPcontBD
         void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
-        DateTime BuscarFechaServidor();void ActualizarSalidas(string pStCodProg);
+        DateTime BuscarFechaServidor();
+        void ActualizarSalidas(string pStCodProg);
         void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT);
         int GenerarRMT(object pDataIN);
         void AsignaEmpresa(object pDataIN);
